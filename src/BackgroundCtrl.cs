@@ -128,6 +128,7 @@ public class BackgroundCtrl : MonoBehaviour
         // way, two full sets are never held at once.
         ReleaseBGImages();
         LoadBGImages();
+        ParentCtrl.StageCount = BGCount;
         // BGCount is advanced after loading, so between calls it always names the set the next
         // call will load. The modulo keeps it in 0..6: after set 6 comes 0. Adding an eighth
         // folder needs this 7 changed too.

@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the program as the example does, with the save and the backend's file in a fresh folder,
+/// and runs its commands with their printout captured.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+	protected readonly string Dir = Path.Combine(Path.GetTempPath(), "tower-test-" + Guid.NewGuid().ToString("N"));
+	readonly StringWriter output = new StringWriter();
+	readonly TextWriter console = Console.Out;
+
+	protected GameTest()
+	{
+		Application.persistentDataPath = Dir;
+		NCMB.NCMBStore.FilePath = Path.Combine(Dir, "ncmb.json");
+		GameData.Instance.LoadData();
+		LoginCtrl.LogIn = LoginCtrl.LogInImmediately = false;
+		UnityEngine.Random.InitState(1);
+		Console.SetOut(output);
+		Scenes.Register();
+		Application.LoadLevel("Parent");
+	}
+
+	public void Dispose()
+	{
+		Console.SetOut(console);
+		Directory.Delete(Dir, true);
+	}
+
+	/// <summary>Runs the commands and gives what they printed; no script may throw.</summary>
+	protected string Run(params string[] lines)
+	{
+		int start = output.GetStringBuilder().Length;
+		foreach (string line in lines) Program.Run(line);
+		string printed = output.ToString().Substring(start);
+		Assert.DoesNotContain("Exception", printed);
+		return printed;
+	}
+
+	protected static T Find<T>() where T : class => UnityEngine.Object.FindObjectOfType(typeof(T)) as T;
+	protected static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
+}
