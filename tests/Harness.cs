@@ -14,6 +14,7 @@ public abstract class GameTest : IDisposable
 	protected readonly string Dir = Path.Combine(Path.GetTempPath(), "tower-test-" + Guid.NewGuid().ToString("N"));
 	readonly StringWriter output = new StringWriter();
 	readonly TextWriter console = Console.Out;
+	int seen;
 
 	protected GameTest()
 	{
@@ -33,16 +34,17 @@ public abstract class GameTest : IDisposable
 		Directory.Delete(Dir, true);
 	}
 
-	/// <summary>Runs the commands and gives what they printed; no script may throw.</summary>
+	/// <summary>Runs the commands and gives what was printed since the last run; no script may throw.</summary>
 	protected string Run(params string[] lines)
 	{
-		int start = output.GetStringBuilder().Length;
 		foreach (string line in lines) Program.Run(line);
-		string printed = output.ToString().Substring(start);
+		string printed = output.ToString().Substring(seen);
+		seen = output.GetStringBuilder().Length;
 		Assert.DoesNotContain("Exception", printed);
 		return printed;
 	}
 
+	protected static string Shown(string name) => GameObject.Find(name)?.GetComponent<UnityEngine.UI.Text>()?.text;
 	protected static T Find<T>() where T : class => UnityEngine.Object.FindObjectOfType(typeof(T)) as T;
 	protected static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
 }
