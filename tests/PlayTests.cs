@@ -151,7 +151,7 @@ public class PlayTests : GameTest
 	}
 
 	[Fact]
-	public void TappedEnemyDiesAndCounts()
+	public void TappedEnemyDiesAndCountsAndOneLeavesPastTheEdge()
 	{
 		StartGame();
 		Run("frames 320");
@@ -164,6 +164,35 @@ public class PlayTests : GameTest
 		Assert.Equal(1, GameController.CntBeatEnemy);
 		Assert.False(enemy.GetComponent<Collider2D>().enabled);
 		Run("frames 61");
+		Assert.Null(Find<EnemyController>());
+		Run("frames 400");
+		enemy = Find<EnemyController>();
+		enemy.transform.position = new Vector3(5f, enemy.transform.position.y, 0f);
+		Run("frames 1");
+		Assert.Null(Find<EnemyController>());
+	}
+
+	[Fact]
+	public void EnemyBacksOffUntilItsAttacksAreSpent()
+	{
+		StartGame();
+		Drop(0f);
+		GameObject chara = Game.GetLastObject();
+		Run("frames 320");
+		EnemyController enemy = Find<EnemyController>();
+		int[][] rows = { new[] { 2, 3, 10, 1, 6, 11 }, new[] { 2, 3, 10, 9 }, new[] { 2, 3, 10 }, new[] { 2, 3, 10 }, new[] { 2, 3, 10, 4, 7 }, new[] { 2, 3, 10, 5 }, new[] { 2, 3, 10, 8 } };
+		Assert.Contains(int.Parse(enemy.name.Substring(5, 2)) + 1, rows[ParentCtrl.StageCount]);
+		for (int attacks = Values.EnemyAttacks; attacks > 0; attacks--)
+		{
+			enemy.transform.position = chara.transform.position;
+			Run("frames 1");
+			Assert.Equal(attacks - 1, enemy.NumAttack);
+			Assert.Equal(-System.Math.Sign(enemy.transform.localScale.x), System.Math.Sign(enemy.GetComponent<Rigidbody2D>().velocity.x));
+			enemy.transform.position = chara.transform.position + new Vector3(0f, 3f, 0f);
+			Run("frames 1");
+		}
+		enemy.transform.position = chara.transform.position;
+		Run("frames 2");
 		Assert.Null(Find<EnemyController>());
 	}
 

@@ -17,8 +17,12 @@ namespace UnityEngine
 		// Settings: PERSISTENT_DATA_PATH, SYSTEM_LANGUAGE (English or Japanese).
 		public static string persistentDataPath
 		{
-			get => dataPath ??= Path.Combine(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH")
-				?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "tower-game"));
+			get
+			{
+				if (dataPath == null) persistentDataPath = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH")
+					?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "tower-game");
+				return dataPath;
+			}
 			set { dataPath = value; Directory.CreateDirectory(value); }
 		}
 		public static SystemLanguage systemLanguage = Enum.TryParse(Environment.GetEnvironmentVariable("SYSTEM_LANGUAGE"), out SystemLanguage l) ? l : SystemLanguage.English;
