@@ -43,6 +43,7 @@ public class CollectionTests : GameTest
 		OpenCard(1);
 		CollectionCardCtrl card = Find<CollectionCardCtrl>();
 		Assert.Equal("No.01 Card 001", card.textTitle.text);
+		Assert.Equal((0f, 360f, 880f, 440f), (card.imgMainRaw.transform.localPosition.x, card.imgMainRaw.transform.localPosition.y, card.imgMainRaw.rectTransform.sizeDelta.x, card.imgMainRaw.rectTransform.sizeDelta.y));
 		Assert.Equal("Mission of card 001", card.textMission.text);
 		Assert.True(card.textCollection.gameObject.activeSelf);
 		Assert.Equal("Description of card 001", card.textCollection.text);
