@@ -39,7 +39,7 @@ public static class Program
 			case "press":
 			{
 				(MonoBehaviour script, string member, _) = Target(words);
-				MethodInfo m = script.GetType().GetMethod(member);
+				MethodInfo m = script.GetType().GetMethod(member) ?? throw new MissingMethodException(script.GetType().Name, member);
 				m.Invoke(m.IsStatic ? null : script, null);
 				break;
 			}
@@ -58,7 +58,7 @@ public static class Program
 				break;
 			}
 		}
-		catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is NullReferenceException || e is TargetInvocationException)
+		catch (Exception e)
 		{
 			Console.WriteLine($"{line}: {(e is TargetInvocationException ? e.InnerException : e.Message)}");
 		}
