@@ -72,11 +72,11 @@ public class OnlineTests : GameTest
 	[Fact]
 	public void BoardShowsTopScoresWithStarAndRankAndWeeklyLeavesOutOldRows()
 	{
-		Row("Leaderboard00", "Alice", "other-1", 10.5f);
-		Row("Leaderboard00", "Bob", "other-2", 3.25f);
-		Row("Leaderboard00", "Me", SystemInfo.deviceUniqueIdentifier, 7f);
+		Row("Leaderboard00", "Alice", "other-1", 11.048749f);
+		Row("Leaderboard00", "Bob", "other-2", 3.2573f);
+		Row("Leaderboard00", "Me", SystemInfo.deviceUniqueIdentifier, 5.8749f);
 		Row("LeaderboardWeekly", "Old", "other-3", 20f);
-		Row("LeaderboardWeekly", "Me", SystemInfo.deviceUniqueIdentifier, 4f);
+		Row("LeaderboardWeekly", "Me", SystemInfo.deviceUniqueIdentifier, 4.048749f);
 		JsonNode db = JsonNode.Parse(File.ReadAllText(NCMBStore.FilePath));
 		db["LeaderboardWeekly"][0]["updateDate"] = DateTime.UtcNow.AddDays(-8).ToString("o");
 		File.WriteAllText(NCMBStore.FilePath, db.ToJsonString());
@@ -84,10 +84,10 @@ public class OnlineTests : GameTest
 		Run("frames 2", "press MenuCtrl.GotoLeaderboard", "frames 2");
 		Assert.True(Find<LeaderboardCtrl>().transform.position.y < 0f);
 		Run("frames 10");
-		Assert.Equal(new[] { "1. 010m50cm Alice ", "2. 007m00cm Me ★", "3. 003m25cm Bob " }, BoardLines());
+		Assert.Equal(new[] { "1. 011m04cm Alice ", "2. 005m87cm Me ★", "3. 003m25cm Bob " }, BoardLines());
 		Assert.Equal("あなたのランクは2位です!", Shown("TextYourRank"));
 		Run("press LeaderboardCtrl.ChangeWeekly");
-		Assert.Equal(new[] { "1. 004m00cm Me ★" }, BoardLines());
+		Assert.Equal(new[] { "1. 004m04cm Me ★" }, BoardLines());
 		Assert.Equal("あなたのランクは1位です!", Shown("TextYourRank"));
 		Run("press LeaderboardCtrl.ChangeName", "frames 2");
 		Assert.NotNull(Find<ChangeNameCtrl>());
