@@ -86,17 +86,17 @@ namespace NCMB
 
 		public NCMBQuery(string className) { this.className = className; }
 
-		// A number compares as it is written to the file, so that a value equals the same value saved earlier.
+		// A query's number is taken as it is written to the file (as the rows are read), so that it equals the same value saved earlier.
 		static double Number(object value) => JsonSerializer.Deserialize<double>(JsonSerializer.Serialize(value));
 
 		public void WhereEqualTo(string key, object value) =>
-			conditions.Add(r => r.TryGetValue(key, out object v) && (value is string ? Equals(Convert.ToString(v), value) : Number(v) == Number(value)));
+			conditions.Add(r => r.TryGetValue(key, out object v) && (value is string ? Equals(Convert.ToString(v), value) : Convert.ToDouble(v) == Number(value)));
 
 		// Numbers, or "updateDate" against a DateTime.
 		public void WhereGreaterThan(string key, object value) =>
 			conditions.Add(r => r.TryGetValue(key, out object v) && (value is DateTime date
 				? DateTime.Parse((string)v, null, System.Globalization.DateTimeStyles.RoundtripKind).Ticks > date.Ticks
-				: Number(v) > Number(value)));
+				: Convert.ToDouble(v) > Number(value)));
 
 		public void OrderByDescending(string key) { descendingKey = key; }
 
