@@ -265,6 +265,7 @@ public class BackgroundCtrl : MonoBehaviour
     {
         if (spr != null)
         {
+            Resources.UnloadAsset(spr.texture);
             Resources.UnloadAsset(spr);
             spr = null;
         }

@@ -113,6 +113,7 @@ public class CameraController : MonoBehaviour
 			System.IO.BinaryWriter w = new System.IO.BinaryWriter(fs);
 			w.Write(bytes);
 			w.Close();
+			Destroy(texture);
 			ReqSS = false;
 		}
 	}

@@ -32,6 +32,7 @@ public class CaptureCamera : MonoBehaviour
 		System.IO.BinaryWriter w = new System.IO.BinaryWriter(fs);
 		w.Write(bytes);
 		w.Close();
+		Destroy(texture);
 		// Deactivating stops further captures until it is activated again.
 		this.gameObject.SetActive (false);
 	}

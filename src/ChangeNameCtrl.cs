@@ -10,7 +10,7 @@ public class ChangeNameCtrl : MonoBehaviour
 	public GameObject panelDialog;
 	
 	/// <summary>
-	/// Each flag stays true until its leaderboard lookup succeeds; the dialog closes only when both
+	/// Each flag stays true until its leaderboard lookup answers; the dialog closes only when both
 	/// are false.
 	/// </summary>
 	public static bool Changing;
@@ -60,9 +60,12 @@ public class ChangeNameCtrl : MonoBehaviour
 					objList[0]["name"] = GameData.Instance.NickName;
 					objList[0].Save();
 				}
-				// On a lookup error the flag stays true and the dialog stays open.
-				Changing = false;
+			} else {
+				// On a lookup error an alert says so, and the flag still clears.
+				AlertDialog.Message = "名前を変更できませんでした";
+				Application.LoadLevelAdditive ("AlertDialog");
 			}
+			Changing = false;
 		});
 
 		NCMBQuery<NCMBObject> query2 = new NCMBQuery<NCMBObject> ("LeaderboardWeekly");
@@ -74,8 +77,11 @@ public class ChangeNameCtrl : MonoBehaviour
 					objList[0]["name"] = GameData.Instance.NickName;
 					objList[0].Save();
 				}
-				ChangingWeekly = false;
+			} else {
+				AlertDialog.Message = "名前を変更できませんでした";
+				Application.LoadLevelAdditive ("AlertDialog");
 			}
+			ChangingWeekly = false;
 		});
 	}
 	

@@ -655,6 +655,10 @@ public class CharaController : MonoBehaviour {
 		effect.transform.position = new Vector3( transform.position.x-(coli.size.x*0.5f+0.25f), transform.position.y, transform.position.z );
 		effect.transform.parent = transform;
 
+		if( BadSerifIndices == null || BadSerifIndices.Length == 0 ) {
+			return;
+		}
+
 		int idx = BadSerifIndices[UnityEngine.Random.Range(0, BadSerifIndices.Length)];
 
 		string name = string.Format("10jin_{0}_b{1:00}",SoundName,idx);

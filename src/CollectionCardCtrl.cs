@@ -190,7 +190,7 @@ public class CollectionCardCtrl : MonoBehaviour
 				if( AnimeTimer == 7 && GameData.Instance.HasCard[Index] ){
 
 					// 画像切替
-					imgMainRaw.texture = imgTexture;
+					imgMainRaw.texture = sprThumb.texture;
 
 				}
 

@@ -32,6 +32,9 @@ public class GameData
 	public int LocalHiScoreWeeklyDate;
 	public string NickName;
 	public int AutoLogin;
+	// The backend account of this install, made at its first sign-up; the password is kept only here.
+	public string UserName;
+	public string Password;
 	// Cards are numbered 1 to NumCards; index 0 is unused.
 	public bool[] HasCard;
 	public bool[] IsNewCard;
@@ -68,6 +71,7 @@ public class GameData
 		LocalHiScoreWeeklyDate = 0;
 		NickName = string.Empty;
 		AutoLogin = 0;
+		UserName = Password = string.Empty;
 		HasCard = new bool[NumCards+1];
 		IsNewCard = new bool[NumCards+1];
 		CntPlay = CntWebSite = CntLeaderboard = CntCollection = CntTweetGetCard = LastBonusDay = 0;
@@ -98,6 +102,8 @@ public class GameData
 				TotalSPeople, TotalMPeople, TotalLPeople, TotalBeatEnemy }) {
 			w.Write(cnt);
 		}
+		w.Write(UserName);
+		w.Write(Password);
 		w.Close();
 	}
 
@@ -141,6 +147,11 @@ public class GameData
 		TotalMPeople = r.ReadInt32();
 		TotalLPeople = r.ReadInt32();
 		TotalBeatEnemy = r.ReadInt32();
+		// A save written before the account was kept ends here.
+		if(fs.Position < fs.Length) {
+			UserName = r.ReadString();
+			Password = r.ReadString();
+		}
 		r.Close();
 	}
 

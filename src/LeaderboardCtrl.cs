@@ -107,9 +107,11 @@ public class LeaderboardCtrl : MonoBehaviour {
             query.Limit = 20;
             query.FindAsync((System.Collections.Generic.List<NCMB.NCMBObject> objList, NCMB.NCMBException e) =>
             {
+                if (this == null || (UnderBar.transform.localPosition.x < 0) != (year != 0)) return; // 閉じた後やタブ切替後の応答は捨てる
                 if (e != null)
                 {
                     //エラー時
+                    textYourRank.text = "ランキングを取得できませんでした";
                 }
                 else
                 {
@@ -144,6 +146,7 @@ public class LeaderboardCtrl : MonoBehaviour {
             query.WhereEqualTo("deviceId", SystemInfo.deviceUniqueIdentifier);
             query.FindAsync((System.Collections.Generic.List<NCMB.NCMBObject> objList, NCMB.NCMBException e) =>
             {
+                if (this == null || (UnderBar.transform.localPosition.x < 0) != (year != 0)) return; // 閉じた後やタブ切替後の応答は捨てる
                 if (e == null)
                 {
                     if (objList.Count > 0)
@@ -156,6 +159,7 @@ public class LeaderboardCtrl : MonoBehaviour {
                         }
                         query2.WhereGreaterThan("score", score);
                         query2.CountAsync((int count, NCMB.NCMBException e2) => {
+                            if (this == null || (UnderBar.transform.localPosition.x < 0) != (year != 0)) return; // 閉じた後やタブ切替後の応答は捨てる
                             if (e2 != null)
                             {
                                 //エラー時

@@ -50,6 +50,8 @@ public class LoginCtrl : MonoBehaviour {
             else
             {
                 //失敗
+                AlertDialog.Message = "名前を変更できませんでした";
+                Application.LoadLevelAdditive("AlertDialog");
             }
             Changing = false;
         });
@@ -68,6 +70,8 @@ public class LoginCtrl : MonoBehaviour {
             else
             {
                 //失敗
+                AlertDialog.Message = "名前を変更できませんでした";
+                Application.LoadLevelAdditive("AlertDialog");
             }
             ChangingWeekly = false;
         });
@@ -77,8 +81,13 @@ public class LoginCtrl : MonoBehaviour {
     {
         LogIn = false;
         LogInCanceled = false;
+        if (GameData.Instance.UserName.Length == 0)
+        {
+            GameData.Instance.UserName = System.Guid.NewGuid().ToString();
+            GameData.Instance.Password = System.Guid.NewGuid().ToString();
+        }
         // ログイン
-        NCMB.NCMBUser.LogInAsync(SystemInfo.deviceUniqueIdentifier, SystemInfo.deviceUniqueIdentifier,
+        NCMB.NCMBUser.LogInAsync(GameData.Instance.UserName, GameData.Instance.Password,
             (NCMB.NCMBException e) =>
             {
                 if (e == null)
@@ -99,8 +108,8 @@ public class LoginCtrl : MonoBehaviour {
                 {
                     Debug.Log("Login Failed " + e.ErrorCode + " : " + e.ErrorMessage);
                     NCMB.NCMBUser user = new NCMB.NCMBUser();
-                    user.UserName = SystemInfo.deviceUniqueIdentifier;
-                    user.Password = SystemInfo.deviceUniqueIdentifier;
+                    user.UserName = GameData.Instance.UserName;
+                    user.Password = GameData.Instance.Password;
                     user.SignUpAsync((NCMB.NCMBException e2) =>
                     {
                         if (e2 == null)

@@ -102,9 +102,12 @@ namespace NCMB
 
 		List<Row> Matches() => NCMBStore.Rows(className).Where(r => conditions.All(c => c(r))).ToList();
 
+		// A store that can't be read is answered with an error, as the server answers a failure.
 		public void FindAsync(Action<List<T>, NCMBException> callback)
 		{
-			IEnumerable<Row> rows = Matches();
+			IEnumerable<Row> rows;
+			try { rows = Matches(); }
+			catch (JsonException ex) { callback(null, new NCMBException("E500001", ex.Message)); return; }
 			if (descendingKey != null) rows = rows.OrderByDescending(r => r.TryGetValue(descendingKey, out object v) ? Convert.ToDouble(v) : double.MinValue);
 			callback(rows.Take(Limit).Select(r => (T)new NCMBObject(className, r)).ToList(), null);
 		}

@@ -46,6 +46,9 @@ public class OnlineTests : GameTest
 		Assert.Equal(1, GameData.Instance.LocalHiScoreReported);
 		Assert.Equal("Taro", Mine("Leaderboard00")["name"]);
 		Assert.Equal(5.0, Mine("Leaderboard00")["score"]);
+		NCMBException refused = null;
+		NCMBUser.LogInAsync(SystemInfo.deviceUniqueIdentifier, SystemInfo.deviceUniqueIdentifier, e => refused = e);
+		Assert.NotNull(refused);
 
 		LoginCtrl.Logout();
 		Assert.Equal(0, GameData.Instance.AutoLogin);
@@ -57,7 +60,8 @@ public class OnlineTests : GameTest
 	[Fact]
 	public void FailedSignUpShowsAlertUnlessLoggingInAtOnce()
 	{
-		var other = new NCMBUser { UserName = SystemInfo.deviceUniqueIdentifier, Password = "another" };
+		GameData.Instance.UserName = "taken";
+		var other = new NCMBUser { UserName = "taken", Password = "another" };
 		other.SignUpAsync(e => { });
 		LoginCtrl.LogInImmediately = true;
 		Application.LoadLevelAdditive("Login");
@@ -140,5 +144,10 @@ public class OnlineTests : GameTest
 		Assert.Equal("Hanako", Mine("Leaderboard00")["name"]);
 		Assert.Equal("Hanako", Mine("LeaderboardWeekly")["name"]);
 		Assert.Equal(new[] { "1. 007m00cm Hanako ★" }, BoardLines());
+
+		File.WriteAllText(NCMBStore.FilePath, "{");
+		Run("press LeaderboardCtrl.ChangeName", "frames 2", "type ChangeNameCtrl.textNickName Jiro", "press ChangeNameCtrl.Change", "frames 2");
+		Assert.Equal("名前を変更できませんでした", Shown("TextMessage"));
+		Assert.Null(Find<ChangeNameCtrl>());
 	}
 }

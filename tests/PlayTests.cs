@@ -178,6 +178,7 @@ public class PlayTests : GameTest
 		StartGame();
 		Drop(0f);
 		GameObject chara = Game.GetLastObject();
+		chara.GetComponent<CharaController>().BadSerifIndices = new int[0];
 		Run("frames 320");
 		EnemyController enemy = Find<EnemyController>();
 		int[][] rows = { new[] { 2, 3, 10, 1, 6, 11 }, new[] { 2, 3, 10, 9 }, new[] { 2, 3, 10 }, new[] { 2, 3, 10 }, new[] { 2, 3, 10, 4, 7 }, new[] { 2, 3, 10, 5 }, new[] { 2, 3, 10, 8 } };
