@@ -90,6 +90,8 @@ public class LeaderboardCtrl : MonoBehaviour {
             Cells[i].SetActive(false);
         }
         textYourRank.text = string.Empty;
+        // 閉じた後やタブ切替後の応答は捨てる
+        bool Stale() => this == null || (UnderBar.transform.localPosition.x < 0) != (year != 0);
 
         System.DateTime date = System.DateTime.UtcNow;
         if (year != 0)
@@ -107,7 +109,7 @@ public class LeaderboardCtrl : MonoBehaviour {
             query.Limit = 20;
             query.FindAsync((System.Collections.Generic.List<NCMB.NCMBObject> objList, NCMB.NCMBException e) =>
             {
-                if (this == null || (UnderBar.transform.localPosition.x < 0) != (year != 0)) return; // 閉じた後やタブ切替後の応答は捨てる
+                if (Stale()) return;
                 if (e != null)
                 {
                     //エラー時
@@ -146,7 +148,7 @@ public class LeaderboardCtrl : MonoBehaviour {
             query.WhereEqualTo("deviceId", SystemInfo.deviceUniqueIdentifier);
             query.FindAsync((System.Collections.Generic.List<NCMB.NCMBObject> objList, NCMB.NCMBException e) =>
             {
-                if (this == null || (UnderBar.transform.localPosition.x < 0) != (year != 0)) return; // 閉じた後やタブ切替後の応答は捨てる
+                if (Stale()) return;
                 if (e == null)
                 {
                     if (objList.Count > 0)
@@ -159,7 +161,7 @@ public class LeaderboardCtrl : MonoBehaviour {
                         }
                         query2.WhereGreaterThan("score", score);
                         query2.CountAsync((int count, NCMB.NCMBException e2) => {
-                            if (this == null || (UnderBar.transform.localPosition.x < 0) != (year != 0)) return; // 閉じた後やタブ切替後の応答は捨てる
+                            if (Stale()) return;
                             if (e2 != null)
                             {
                                 //エラー時
