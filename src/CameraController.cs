@@ -42,9 +42,9 @@ public class CameraController : MonoBehaviour
 			ModeTimer--;
 			// Eases from RestartY back to DefaultCamHeight over 15 frames; p runs from (14/15)^2
 			// near 0.87 down to 0, so the last frame lands exactly on the default height.
-			float p = Mathf.Pow((float) ModeTimer / 15.0f, 2.0f);
+			float p = Mathf.Pow(ModeTimer / 15.0f, 2.0f);
 			float cameraHeight = GameData.DefaultCamHeight * (1.0f - p) + RestartY * p;
-			float scale = (float) Screen.height / (float) Screen.width;
+			float scale = (float) Screen.height / Screen.width;
 			float newSize;
 			// 1.7777778 is 16:9; on taller screens the size grows by scale*9/16 so the view keeps
 			// the 16:9 width, e.g. 19.5:9 gives a size about 1.22 times DefaultCamHeight.
@@ -82,7 +82,7 @@ public class CameraController : MonoBehaviour
 			else {
 				if (!WideMode) {
 					Camera c = this.GetComponent<Camera>();
-					float scale = (float) Screen.height / (float) Screen.width;
+					float scale = (float) Screen.height / Screen.width;
 					if (scale > 1.7777778f)
 						c.orthographicSize = GameData.DefaultCamHeight * (scale * 9.0f / 16.0f);
 					else
@@ -125,7 +125,7 @@ public class CameraController : MonoBehaviour
 		if (first) {
 			StartY = GameData.DefaultCamHeight * 2;
 			this.transform.position = new Vector3 (0.0f, StartY, -10);
-			float scale = (float) Screen.height / (float) Screen.width;
+			float scale = (float) Screen.height / Screen.width;
 			float newSize;
 			if (scale > 1.7777778f)
 				newSize = StartY * (scale * 9.0f / 16.0f);

@@ -105,7 +105,7 @@ public class CharaController : MonoBehaviour {
 
         GameObject GCo = GameObject.Find("GameController");
 
-        this.GameCtrl = (GameController)GCo.GetComponent<GameController>();
+        this.GameCtrl = GCo.GetComponent<GameController>();
 
 
 		this.CursorMode = cursor;

@@ -77,9 +77,9 @@ public class CollectionCardCtrl : MonoBehaviour
 
 			// Scales the longer side to 1, e.g. a 1024x512 image gives WidthR 1 and HeightR 0.5,
 			// and that later sets the zoomed card's aspect.
-			float err = (float)Mathf.Max( imgTexture.width, imgTexture.height );
-			WidthR = (float)imgTexture.width / err;
-			HeightR = (float)imgTexture.height / err;
+			float err = Mathf.Max( imgTexture.width, imgTexture.height );
+			WidthR = imgTexture.width / err;
+			HeightR = imgTexture.height / err;
 
 			Vector2 sizeR = GetComponent<RectTransform>().sizeDelta;
 
@@ -91,27 +91,27 @@ public class CollectionCardCtrl : MonoBehaviour
 
 			    // Width and height are swapped against the panel here, which fits the image to a
 			    // panel turned on its side.
-			    float rx = (float)sizeR.y / (float)imgTexture.width;
-			    float ry = (float)sizeR.x / (float)imgTexture.height;
+			    float rx = sizeR.y / imgTexture.width;
+			    float ry = sizeR.x / imgTexture.height;
 
 				// The smaller ratio keeps the whole image inside the panel, e.g. a 1080x1920 panel
 				// with a 1024x512 image gives min(1.875, 2.11) = 1.875.
 				float err2 = Mathf.Min( rx, ry );
 
 				imgViewH.rectTransform.sizeDelta = new Vector2(
-					(float)imgTexture.width * err2, (float)imgTexture.height * err2 );
+					imgTexture.width * err2, imgTexture.height * err2 );
 
 			}else
 			{
 				imgViewV.texture = imgTexture;
 
-				float rx = (float)sizeR.x / (float)imgTexture.width;
-				float ry = (float)sizeR.y / (float)imgTexture.height;
+				float rx = sizeR.x / imgTexture.width;
+				float ry = sizeR.y / imgTexture.height;
 
 				float err2 = Mathf.Min( rx, ry );
 
 				imgViewV.rectTransform.sizeDelta = new Vector2(
-					(float)imgTexture.width * err2, (float)imgTexture.height * err2 );
+					imgTexture.width * err2, imgTexture.height * err2 );
 
 				HorizontalImage = false;
 			}
@@ -181,7 +181,7 @@ public class CollectionCardCtrl : MonoBehaviour
 
 				// The close counts down from 30 to 0, so ratio runs 1 to 0 and the zoom plays in
 				// reverse.
-				float ratio = (float)AnimeTimer / 30f;
+				float ratio = AnimeTimer / 30f;
 
 				SetAnime( ratio );
 
@@ -237,7 +237,7 @@ public class CollectionCardCtrl : MonoBehaviour
 				}
 
 
-				float ratio = (float)AnimeTimer / 30f;
+				float ratio = AnimeTimer / 30f;
 
 				SetAnime( ratio );
 			}

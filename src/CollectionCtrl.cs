@@ -48,7 +48,7 @@ public class CollectionCtrl : MonoBehaviour
 		// Builds 60 cells, five more than CollectionCell.IndexMax, so the last rows show
 		// coming-soon.
 		for( int i = 0; i < 60; i++ ){
-			GameObject goCell = Instantiate( objCell ) as GameObject;
+			GameObject goCell = Instantiate( objCell );
 			goCell.transform.parent = panelContents.gameObject.transform;
 			// Cells start at scale zero and the pop-in in Update grows them.
 			goCell.transform.localScale = new Vector3( 0, 0, 0 );

@@ -299,7 +299,7 @@ public class GameController : MonoBehaviour {
 				InitGame();
 			}
 			ModeTimer++;
-			float	alpha = (float)(opentime-ModeTimer) / (float)opentime;
+			float	alpha = (float)(opentime-ModeTimer) / opentime;
 			objFade.GetComponent<Image>().color = new Color(0f,0f,0f,alpha);
 		} else {
 			objFade.SetActive(false);

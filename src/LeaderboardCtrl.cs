@@ -38,11 +38,11 @@ public class LeaderboardCtrl : MonoBehaviour {
         Cells = new GameObject[20];
         for (int i = 0; i < Cells.Length; i++)
         {
-            Cells[i] = (GameObject)Instantiate(CellBase);
+            Cells[i] = Instantiate(CellBase);
             Cells[i].transform.SetParent(ScrollContents.transform);
             Cells[i].transform.localPosition = new Vector3(0, -i * 100, 0);
             Cells[i].transform.localScale = new Vector3(1, 1, 1);
-            Text textrank = (Text)Cells[i].transform.FindChild("TextRank").GetComponent<Text>();
+            Text textrank = Cells[i].transform.FindChild("TextRank").GetComponent<Text>();
             textrank.text = string.Format("{0}.", i+1);
         }
         textYourRank.text = string.Empty;
@@ -119,9 +119,9 @@ public class LeaderboardCtrl : MonoBehaviour {
                 {
                     for (int i = 0; i < objList.Count; i++)
                     {
-                        Text textscore = (Text)Cells[i].transform.FindChild("TextScore").GetComponent<Text>();
-                        Text textname = (Text)Cells[i].transform.FindChild("TextName").GetComponent<Text>();
-                        Text textstar = (Text)Cells[i].transform.FindChild("TextStar").GetComponent<Text>();
+                        Text textscore = Cells[i].transform.FindChild("TextScore").GetComponent<Text>();
+                        Text textname = Cells[i].transform.FindChild("TextName").GetComponent<Text>();
+                        Text textstar = Cells[i].transform.FindChild("TextStar").GetComponent<Text>();
                         float score = System.Convert.ToSingle(objList[i]["score"]);
                         textscore.text = string.Format("{0:000}m{1:00}cm", (int)score, (int)(score * 100) % 100);
                         textname.text = System.Convert.ToString(objList[i]["name"]);
