@@ -34,8 +34,8 @@ public class BaloonController : MonoBehaviour
         }
         // The limit is 3.2/aspect + 1 below the camera's y. With a 16:9 aspect, 3.2/1.78 = 1.8, so
         // a bubble goes once it is more than 2.8 units below the camera.
-        float leftEdge = MainCameraComponent.transform.position.y - 3.2f / MainCameraComponent.aspect - 1.0f;
-        if (transform.position.y < leftEdge)
+        float bottomEdge = MainCameraComponent.transform.position.y - 3.2f / MainCameraComponent.aspect - 1.0f;
+        if (transform.position.y < bottomEdge)
         {
             Destroy(gameObject);
         }

@@ -77,9 +77,9 @@ public class CollectionCardCtrl : MonoBehaviour
 
 			// Scales the longer side to 1, e.g. a 1024x512 image gives WidthR 1 and HeightR 0.5,
 			// and that later sets the zoomed card's aspect.
-			float err = Mathf.Max( imgTexture.width, imgTexture.height );
-			WidthR = imgTexture.width / err;
-			HeightR = imgTexture.height / err;
+			float longSide = Mathf.Max( imgTexture.width, imgTexture.height );
+			WidthR = imgTexture.width / longSide;
+			HeightR = imgTexture.height / longSide;
 
 			Vector2 sizeR = GetComponent<RectTransform>().sizeDelta;
 
@@ -96,10 +96,10 @@ public class CollectionCardCtrl : MonoBehaviour
 
 				// The smaller ratio keeps the whole image inside the panel, e.g. a 1080x1920 panel
 				// with a 1024x512 image gives min(1.875, 2.11) = 1.875.
-				float err2 = Mathf.Min( rx, ry );
+				float fitScale = Mathf.Min( rx, ry );
 
 				imgViewH.rectTransform.sizeDelta = new Vector2(
-					imgTexture.width * err2, imgTexture.height * err2 );
+					imgTexture.width * fitScale, imgTexture.height * fitScale );
 
 			}else
 			{
@@ -108,10 +108,10 @@ public class CollectionCardCtrl : MonoBehaviour
 				float rx = sizeR.x / imgTexture.width;
 				float ry = sizeR.y / imgTexture.height;
 
-				float err2 = Mathf.Min( rx, ry );
+				float fitScale = Mathf.Min( rx, ry );
 
 				imgViewV.rectTransform.sizeDelta = new Vector2(
-					imgTexture.width * err2, imgTexture.height * err2 );
+					imgTexture.width * fitScale, imgTexture.height * fitScale );
 
 				HorizontalImage = false;
 			}

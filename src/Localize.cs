@@ -24,10 +24,10 @@ public class Localize : MonoBehaviour {
             {
                 resname += "_ja";
             }
-            TextAsset obj2 = Resources.Load(resname, typeof(TextAsset)) as TextAsset;
-            if (obj2 != null)
+            TextAsset textAsset = Resources.Load(resname, typeof(TextAsset)) as TextAsset;
+            if (textAsset != null)
             {
-                text.text = obj2.text;
+                text.text = textAsset.text;
             }
         }
         if (child.transform.childCount > 0)
