@@ -685,9 +685,9 @@ public class CharaController : MonoBehaviour {
 		// FukidashiCount is static and shared by all pieces, so successive balloons across the
 		// whole stack alternate left and right; the same parity picks the _l or _r sprite.
 		if( (FukidashiCount & 1) == 0 ) {
-			fukidashi.transform.position = new Vector3( transform.position.x-(coli.size.x*0.5f+CursorScale), transform.position.y+(coli.size.y*0.5f), -1  );
+			fukidashi.transform.position = new Vector3( transform.position.x-(coli.size.x*0.5f+0.75f), transform.position.y+(coli.size.y*0.5f), -1  );
 		} else {
-			fukidashi.transform.position = new Vector3( transform.position.x+(coli.size.x*0.5f+CursorScale), transform.position.y+(coli.size.y*0.5f), -1  );
+			fukidashi.transform.position = new Vector3( transform.position.x+(coli.size.x*0.5f+0.75f), transform.position.y+(coli.size.y*0.5f), -1  );
 		}
 		fukidashi.transform.parent = transform;
 
@@ -723,9 +723,9 @@ public class CharaController : MonoBehaviour {
 		GameObject fukidashi;
 		fukidashi = Instantiate(Resources.Load("Prefab/Fukidashi00")) as GameObject;
 		if( (FukidashiCount & 1) == 0 ) {
-			fukidashi.transform.position = new Vector3( transform.position.x-(coli.size.x*0.5f+CursorScale), transform.position.y+(coli.size.y*0.5f), -1  );
+			fukidashi.transform.position = new Vector3( transform.position.x-(coli.size.x*0.5f+0.75f), transform.position.y+(coli.size.y*0.5f), -1  );
 		} else {
-			fukidashi.transform.position = new Vector3( transform.position.x+(coli.size.x*0.5f+CursorScale), transform.position.y+(coli.size.y*0.5f), -1  );
+			fukidashi.transform.position = new Vector3( transform.position.x+(coli.size.x*0.5f+0.75f), transform.position.y+(coli.size.y*0.5f), -1  );
 		}
 		fukidashi.transform.parent = transform;
 
@@ -764,9 +764,9 @@ public class CharaController : MonoBehaviour {
 		GameObject fukidashi;
 		fukidashi = Instantiate(Resources.Load("Prefab/Fukidashi00")) as GameObject;
 		if( (FukidashiCount & 1) == 0 ) {
-			fukidashi.transform.position = new Vector3( transform.position.x-(coli.size.x*0.5f+CursorScale), transform.position.y+(coli.size.y*0.5f), -1  );
+			fukidashi.transform.position = new Vector3( transform.position.x-(coli.size.x*0.5f+0.75f), transform.position.y+(coli.size.y*0.5f), -1  );
 		} else {
-			fukidashi.transform.position = new Vector3( transform.position.x+(coli.size.x*0.5f+CursorScale), transform.position.y+(coli.size.y*0.5f), -1  );
+			fukidashi.transform.position = new Vector3( transform.position.x+(coli.size.x*0.5f+0.75f), transform.position.y+(coli.size.y*0.5f), -1  );
 		}
 		fukidashi.transform.parent = transform;
 

@@ -47,7 +47,7 @@ public class CollectionCtrl : MonoBehaviour
 		AnimeTimer = 0;
 		// Builds 60 cells, five more than CollectionCell.IndexMax, so the last rows show
 		// coming-soon.
-		for( int i = 0; i < 60; i++ ){
+		for( int i = 0; i < GameData.NumCards; i++ ){
 			GameObject goCell = Instantiate( objCell );
 			goCell.transform.parent = panelContents.gameObject.transform;
 			// Cells start at scale zero and the pop-in in Update grows them.

@@ -314,7 +314,7 @@ public class GameController : MonoBehaviour {
 				// The next enemy arrives after 0.75 to 1.25 times EnemyIntervalSec[Level], so
 				// EnemyIntervalSec needs entries for levels 0 to 3. With 4 seconds that is 3 to 5
 				// seconds.
-				EnemyInterval = UnityEngine.Random.Range(EnemyIntervalSec[Level]*CharaBaseScale,EnemyIntervalSec[Level]*1.25f);
+				EnemyInterval = UnityEngine.Random.Range(EnemyIntervalSec[Level]*0.75f,EnemyIntervalSec[Level]*1.25f);
 				NextCursour();
 			}
 		}
@@ -352,7 +352,7 @@ public class GameController : MonoBehaviour {
 
 				GameMode = EnumGameMode.Game;
 				ModeTimer = 0;
-				EnemyInterval = UnityEngine.Random.Range(EnemyIntervalSec[Level]*CharaBaseScale,EnemyIntervalSec[Level]*1.25f);
+				EnemyInterval = UnityEngine.Random.Range(EnemyIntervalSec[Level]*0.75f,EnemyIntervalSec[Level]*1.25f);
 				NextCursour();
 			}
 		}
@@ -393,7 +393,7 @@ public class GameController : MonoBehaviour {
 			GameObject	child = Instantiate(Resources.Load("Prefab/"+path), new Vector3(), new Quaternion()) as GameObject;
 			child.transform.parent = transform;
 
-			EnemyInterval = UnityEngine.Random.Range(EnemyIntervalSec[Level]*CharaBaseScale,EnemyIntervalSec[Level]*1.25f);
+			EnemyInterval = UnityEngine.Random.Range(EnemyIntervalSec[Level]*0.75f,EnemyIntervalSec[Level]*1.25f);
 		}
 		CheckGame();
 		if(listGameObjects.Count>0) {
