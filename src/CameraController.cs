@@ -170,7 +170,6 @@ public class CameraController : MonoBehaviour
 	public float GetBottomHeight()
 	{
 		// World y of the view's lower edge.
-		float bottom = this.transform.position.y - this.GetComponent<Camera>().orthographicSize;
-		return bottom;
+		return this.transform.position.y - this.GetComponent<Camera>().orthographicSize;
 	}
 }

@@ -49,7 +49,7 @@ public class CollectionCtrl : MonoBehaviour
 		// coming-soon.
 		for( int i = 0; i < GameData.NumCards; i++ ){
 			GameObject goCell = Instantiate( objCell );
-			goCell.transform.parent = panelContents.gameObject.transform;
+			goCell.transform.parent = panelContents.transform;
 			// Cells start at scale zero and the pop-in in Update grows them.
 			goCell.transform.localScale = new Vector3( 0, 0, 0 );
 			goCell.transform.localPosition = new Vector3(

@@ -99,7 +99,6 @@ public class LeaderboardCtrl : MonoBehaviour {
             date = new System.DateTime(year, month, day);
         }
         {
-            var cnt = 0;
             NCMB.NCMBQuery<NCMB.NCMBObject> query = new NCMB.NCMBQuery<NCMB.NCMBObject>(boardname);
             if (year != 0)
             {
@@ -134,7 +133,6 @@ public class LeaderboardCtrl : MonoBehaviour {
                             textstar.text = string.Empty;
                         }
                         Cells[i].SetActive(true);
-                        cnt++;
                     }
                 }
             });

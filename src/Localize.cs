@@ -30,9 +30,9 @@ public class Localize : MonoBehaviour {
                 text.text = textAsset.text;
             }
         }
-        if (child.transform.childCount > 0)
+        if (child.childCount > 0)
         {
-            foreach (Transform childTransform in child.transform)
+            foreach (Transform childTransform in child)
             {
                 ChangeText(childTransform);
             }

@@ -129,13 +129,13 @@ public class MenuCtrl : MonoBehaviour {
                 {
                     if (GameData.Instance.ExistNewCard())
                     {
-                        textNew.gameObject.SetActive(true);
+                        textNew.SetActive(true);
                     }
 
                 }
                 else
                 {
-                    textNew.gameObject.SetActive(false);
+                    textNew.SetActive(false);
                 }
             }
         }
