@@ -267,7 +267,6 @@ public class BackgroundCtrl : MonoBehaviour
         {
             Resources.UnloadAsset(spr.texture);
             Resources.UnloadAsset(spr);
-            spr = null;
         }
     }
 
